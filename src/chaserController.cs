@@ -116,9 +116,9 @@ public class chaserController : MonoBehaviour
     public void AdjustSpeed()
     {
         float distance = Vector2.Distance(transform.position, target.position);
-        // Speed rises with distance here: with 2, 5 and 10, a player 5 units away gives 3.5, and
-        // at 10 or more it gives 5.
-        speed = Mathf.Lerp(minSpeed, maxSpeed, distance / speedDistanceThreshold);
+        // Speed falls with distance: with 2, 5 and 10, a player 5 units away gives 3.5, and at 10
+        // or more it gives 2.
+        speed = Mathf.Lerp(maxSpeed, minSpeed, distance / speedDistanceThreshold);
         speed = Mathf.Clamp(speed, minSpeed, maxSpeed);
     }
 

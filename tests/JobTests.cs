@@ -101,7 +101,7 @@ public class JobTests
     }
 
     [Fact]
-    public void CreatureFollowsThePlayerAroundWallsLouderNearIt()
+    public void CreatureFollowsThePlayerAroundWallsFasterAndLouderNearIt()
     {
         // Until the first creature comes in the corridor below the player's, behind the wall
         chaserController creature;
@@ -128,6 +128,7 @@ public class JobTests
         Assert.False(creature.GetComponent<AudioSource>().isPlaying);
         var near = samples.MinBy(s => s.distance);
         var far = samples.MaxBy(s => s.distance);
+        Assert.True(near.speed > far.speed);
         Assert.True(near.volume > far.volume);
     }
 
