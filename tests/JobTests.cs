@@ -64,7 +64,7 @@ public class JobTests
         Game();
         Program.Play("s 20");
         Program.Play("d 50");
-        Assert.Null(DoorText);
+        Assert.True(Program.doorPrompt.activeSelf);
         Program.Play("e");
         Assert.Equal("Locked", DoorText);
         Program.Play("d 30");
