@@ -74,7 +74,7 @@ public class creatureManager : MonoBehaviour
         {
             // A zero direction occurs only before the player has ever moved, since the last
             // direction is kept while standing still.
-            return true;
+            return false;
         }
 
         // Calculate the direction towards the spawn position

@@ -92,6 +92,10 @@ public class JobTests
     [Fact]
     public void CreatureSpawnsOnAWalkableNodeAndChases()
     {
+        // Before the player has ever moved, no direction is its front
+        Game(true);
+        Program.player.gameManager.SetActive(true);
+        WaitForCreature();
         Game(true);
         Program.Play("d 20");
         chaserController creature = WaitForCreature();
